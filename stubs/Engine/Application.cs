@@ -168,7 +168,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { Escape, K }
+	public enum KeyCode { Escape }
 
 	public static class Input
 	{
@@ -209,7 +209,7 @@ namespace UnityEngine
 		{
 			if (assets.TryGetValue(path, out Object asset)) return asset;
 			string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
-			return File.Exists(file) ? new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) } : null;
+			return File.Exists(file) ? new TextAsset { text = File.ReadAllText(file) } : null;
 		}
 
 		public static void UnloadUnusedAssets() { }
@@ -241,8 +241,8 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0f) => HasKey(key) ? float.Parse(prefs[key], CultureInfo.InvariantCulture) : defaultValue;
 	}
 
-	// A real HTTP GET or form POST. The setting GAME_SERVER (such as http://127.0.0.1:8080) sends every
-	// request to that server, path kept.
+	// A real HTTP GET or form POST; error is null when an answer came. The setting GAME_SERVER (such as
+	// http://127.0.0.1:8080) sends every request to that server, path kept.
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
@@ -263,7 +263,6 @@ namespace UnityEngine
 				content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
 				HttpResponseMessage answer = postData == null ? await client.GetAsync(url) : await client.PostAsync(url, content);
 				text = await answer.Content.ReadAsStringAsync();
-				if (!answer.IsSuccessStatusCode) error = (int)answer.StatusCode + " " + answer.ReasonPhrase;
 			}
 			catch (Exception e)
 			{
