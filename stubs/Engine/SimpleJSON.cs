@@ -1,5 +1,6 @@
-// Stand-in for SimpleJSON: hands the parsing on to System.Text.Json. Indexers never return null: a
-// missing value reads as "" and 0.
+// Stand-in for SimpleJSON: hands the parsing on to System.Text.Json. As in the library, a text that
+// holds no JSON (such as the empty text of a failed request) parses to null; indexers never return
+// null: a missing value reads as "" and 0.
 using System.Globalization;
 using System.Text.Json;
 
@@ -15,7 +16,7 @@ namespace SimpleJSON
 			}
 			catch (JsonException)
 			{
-				return new JSONNode(default);
+				return null;
 			}
 		}
 	}
