@@ -228,7 +228,7 @@ public class GameManager : MonoBehaviour {
                 NoInternetConnection();
                 break;
             }
-            yield return hs_post;
+            yield return 0;
         }
 
         if (hs_post.error != null)
@@ -236,7 +236,7 @@ public class GameManager : MonoBehaviour {
             Debug.Log("There was an error posting the user: " + hs_post.error + " | ");
         }
         
-        if (hs_post.isDone)
+        if (hs_post.isDone && hs_post.error == null)
         {
             JSONNode data = JSON.Parse(hs_post.text);
             if (data["ok"].AsInt > 0)

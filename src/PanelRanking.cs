@@ -48,9 +48,10 @@ public class PanelRanking : MonoBehaviour
 			timeelapsed += Time.deltaTime;
 			if (timeelapsed > 30) {
 				gameManager.NoInternetConnection ();
+				PanelLoading.SetActive (false);
 				break;
 			}
-			yield return hs_post;
+			yield return 0;
 		}
 
 
@@ -62,7 +63,7 @@ public class PanelRanking : MonoBehaviour
 
 			JSONNode N = JSON.Parse (hs_post.text);
 		
-			if (N ["ok"].AsInt == 0) {
+			if (hs_post.error != null || N ["ok"].AsInt == 0) {
 			} else {
 
 				

@@ -81,7 +81,7 @@ public class PanelSearchMatch : MonoBehaviour
                 LabelSearch.gameObject.SetActive ( false );
                 break;
             }
-            yield return hs_post;
+            yield return 0;
         }
 
         if ( hs_post.error != null )
@@ -93,7 +93,7 @@ public class PanelSearchMatch : MonoBehaviour
 
             Debug.Log ( hs_post.text );
 
-            if ( N [ "ok" ].AsInt == 0 )
+            if ( hs_post.error != null || N [ "ok" ].AsInt == 0 )
             {
                 LabelSearch.gameObject.SetActive ( false );
                 GCM.ShowToast ( gameManager.ListTraduction [ 50 ] );

@@ -55,6 +55,11 @@ public class PanelSelectMatch : MonoBehaviour
 		}
 	}
 
+	void OnDisable ()
+	{
+		isSearching = false;
+	}
+
 	public void OnCloseWaitPanel ()
 	{
 		PanelWaitAccept.SetActive (false);
@@ -95,7 +100,7 @@ public class PanelSelectMatch : MonoBehaviour
 				gameManager.NoInternetConnection ();
 				break;
 			}
-			yield return hs_post;
+			yield return 0;
 		}
 		
 	
@@ -120,7 +125,7 @@ public class PanelSelectMatch : MonoBehaviour
 
 			
 
-			if (N ["ok"].AsInt == 0) {
+			if (hs_post.error != null || N ["ok"].AsInt == 0) {
 
 			} else {
 				// And fill the gamemanager with that data.
@@ -235,7 +240,7 @@ public class PanelSelectMatch : MonoBehaviour
 
 		
 		WWWForm form = new WWWForm ();
-		form.AddField ("iduser", 4);
+		form.AddField ("iduser", gameManager.idUser);
 		form.AddField ("name", gameManager.Nick.ToString ());
 		
 		WWW hs_post = new WWW ("http://www.game-host.example/services/sexyup_sendpoke.php", form.data);
@@ -247,7 +252,7 @@ public class PanelSelectMatch : MonoBehaviour
 				gameManager.NoInternetConnection ();
 				break;
 			}
-			yield return hs_post;
+			yield return 0;
 		}
 		
 		
@@ -255,7 +260,7 @@ public class PanelSelectMatch : MonoBehaviour
 			Debug.Log ("There was an error getting the high score: " + hs_post.error);
 		}
 		
-		if (hs_post.isDone) {
+		if (hs_post.isDone && hs_post.error == null) {
 			Debug.Log (hs_post.text);
 			GCM.ShowToast (gameManager.ListTraduction [64]);
 		}

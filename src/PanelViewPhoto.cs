@@ -68,7 +68,7 @@ public class PanelViewPhoto : MonoBehaviour
 			
 
 			
-			if (hs_post.isDone) {
+			if (hs_post.isDone && hs_post.error == null) {
 				JSONNode N = JSON.Parse (hs_post.text);
 				if (N ["ok"].AsInt > 0) {
 					Debug.Log (N ["message"]); 
@@ -111,7 +111,7 @@ public class PanelViewPhoto : MonoBehaviour
 				gameManager.NoInternetConnection ();
 				break;
 			}
-			yield return hs_post;
+			yield return 0;
 		}
 		
 		
@@ -121,7 +121,7 @@ public class PanelViewPhoto : MonoBehaviour
 		
 
 		
-		if (hs_post.isDone) {
+		if (hs_post.isDone && hs_post.error == null) {
 			JSONNode N = JSON.Parse (hs_post.text);
 			if (N ["ok"].AsInt > 0) {
 				Structs.Match m = gameManager.currentMatch;

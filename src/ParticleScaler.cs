@@ -16,6 +16,7 @@ public class ParticleScaler : UnityEngine.MonoBehaviour
 		particleSystem.transform.localScale *= scale;
 		
 		foreach (UnityEngine.Transform t in transform) {
+			if (t.particleSystem == null) continue;
 			t.particleSystem.startSize *= scale;
 			t.particleSystem.startSpeed *= scale;
 			t.particleSystem.startRotation *= scale;

@@ -8,6 +8,7 @@ public class SortingLayerRender : UnityEngine.MonoBehaviour {
         particleSystem.renderer.sortingOrder = SortingOrder;
 
 		foreach (UnityEngine.Transform t in transform) {
+            if (t.particleSystem == null) continue;
             t.particleSystem.renderer.sortingLayerName = SortingLayer;
             t.particleSystem.renderer.sortingOrder = SortingOrder;
 		}

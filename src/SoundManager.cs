@@ -171,7 +171,7 @@ public class SoundManager : MonoBehaviour {
 	public bool IsClipSounding(AudioClip clip) {
 		bool result = false;
 		foreach (AudioSource source in sources) {
-			if ((source.clip != null) && source.clip.Equals(clip)) {
+			if ((source.clip != null) && source.clip.Equals(clip) && source.isPlaying) {
 				result = true;
 			}
 		}

@@ -36,7 +36,7 @@ public class EngineTests
 		Assert.True(first.isPlaying && sounds.IsClipSounding(clip));
 		Assert.Equal(1, sounds.PlayClip(new AudioClip(), true));
 		sounds.StopClip(clip);
-		Assert.False(first.isPlaying);
+		Assert.False(first.isPlaying || sounds.IsClipSounding(clip));
 		Assert.Equal(0, sounds.PlayClip(clip, false, 0.25f));
 		Assert.Equal(0.25f, first.volume);
 		Application.RunFrame();

@@ -15,6 +15,7 @@ public class Play : IDisposable
 	public readonly string dir = Directory.CreateTempSubdirectory().FullName;
 	public string address;
 	Process server;
+	TcpListener stalled;
 
 	public const string Profile = """{"ProfileNick":"Ana","ProfileIsMan":"2","ProfileComment":"Hello there","ProfileCreated":"1"}""";
 
@@ -22,7 +23,7 @@ public class Play : IDisposable
 		{"users":[{"id":1,"guid":"DEVICE","userName":"Ana","gener":2,"points":5},{"id":2,"guid":"b","userName":"Bea","gener":2,"points":9},
 		{"id":3,"guid":"c","userName":"Carlos","gener":1,"points":1},{"id":4,"guid":"d","userName":"Dani","gener":1,"points":3},
 		{"id":5,"guid":"e","userName":"Eloy","gener":1,"points":0}],
-		"matches":[{"idMatch":1,"user1":1,"user2":2,"message":"Hi there"},{"idMatch":2,"user1":3,"user2":1,"list":"finished"},
+		"matches":[{"idMatch":1,"user1":1,"user2":2,"message":"Hi there","lastPoke":"2000-01-01 00:00:00"},{"idMatch":2,"user1":3,"user2":1,"list":"finished"},
 		{"idMatch":3,"user1":1,"user2":4,"list":"offline"}]}
 		""".Replace("DEVICE", Environment.MachineName);
 
@@ -46,6 +47,15 @@ public class Play : IDisposable
 		server = Start("Server.dll " + port + (state != null ? " " + file : ""));
 		server.StandardOutput.ReadLine();
 		address = "http://127.0.0.1:" + port;
+		return this;
+	}
+
+	// Points the game at a port that takes connections and never answers.
+	public Play WithStalledServer()
+	{
+		stalled = new TcpListener(IPAddress.Loopback, 0);
+		stalled.Start();
+		address = "http://127.0.0.1:" + ((IPEndPoint)stalled.LocalEndpoint).Port;
 		return this;
 	}
 
@@ -75,6 +85,7 @@ public class Play : IDisposable
 	public void Dispose()
 	{
 		server?.Kill();
+		stalled?.Stop();
 		Directory.Delete(dir, true);
 	}
 }
@@ -106,7 +117,7 @@ public class StartTests : Play
 		string[] screens = WithPrefs(Profile).Run("tap PanelTittle ButtonPlay", "show", "tap PanelSelectMatch ButtonBack", "tap PanelTittle ButtonRanking",
 			"show", "tap PanelRanking ButtonBack", "tap PanelTittle ShowProfile", "show", "tap PanelTittle ButtonRate", "key Escape", "push after");
 		Assert.Contains("MainMenuDirector|PanelSelectMatch|MatchesPanel|Grid|Match|", screens[1]);
-		Assert.Contains("MainMenuDirector|PanelRanking|", screens[2]);
+		Assert.Contains("MainMenuDirector|PanelRanking|Grid|HiResScreenShots", screens[2]);
 		Assert.Contains("PanelTittle|panelProfile|inputNick [Ana]|toggleMan ( )|toggleWoman (x)|inputComment [Hello there]|ButtonBack|", screens[3]);
 		Assert.Contains("OpenURL: market://details", screens[3]);
 		Assert.DoesNotContain("Toast: after", screens[3]);
@@ -167,14 +178,30 @@ public class ServiceTests : Play
 		Assert.DoesNotContain("Toast", screens[1]);
 		Assert.Contains("matches_active5|LabelUser \"Eloy\"|", screens[2]);
 		Assert.Contains("Toast: Nobody is free right now, try later.", screens[2]);
+		address = null;
+		Assert.DoesNotContain("LabelSearch", Run("tap PanelTittle ButtonPlay", "tap Match", "tap SearchMatchPanel ClickSexMan", "tap SearchMatchPanel SearchMatch", "show")[1]);
 	}
 
 	[Fact]
-	public void PokeToastsAndHidesItsButton()
+	public void PokeMarksThePlayersMatchesToastsAndHidesItsButton()
 	{
 		string[] screens = WithServer(State).WithPrefs(Profile).Run("tap PanelTittle ButtonPlay", "tap PanelSelectMatch OnSendPoke", "show");
 		Assert.Contains("Toast: Poke sent!", screens[0]);
 		Assert.DoesNotContain("ButtonPoke", screens[1]);
+		var form = new FormUrlEncodedContent(new[] { KeyValuePair.Create("iduser", "1") });
+		Assert.DoesNotContain("2000-01-01", new HttpClient().PostAsync(address + "/getmatches", form).Result.Content.ReadAsStringAsync().Result);
+		address = null;
+		Assert.DoesNotContain("Poke sent!", Run("tap PanelTittle ButtonPlay", "tap PanelSelectMatch OnSendPoke")[0]);
+	}
+
+	[Fact]
+	public void StalledServicesTimeOutWithAToastAndCloseTheProfileAndRankingWaits()
+	{
+		string[] screens = WithStalledServer().Run("type inputNick Ana", "tap panelProfile ButtonOk", "show", "tap PanelTittle ButtonRanking", "show");
+		Assert.Contains("Toast: No internet connection", screens[0]);
+		Assert.DoesNotContain("panelProfile", screens[1]);
+		Assert.Contains("Toast: No internet connection", screens[1]);
+		Assert.Contains("MainMenuDirector|PanelRanking|Grid|HiResScreenShots", screens[2]);
 	}
 
 	[Fact]
