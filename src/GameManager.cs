@@ -56,7 +56,7 @@ public class GameManager : MonoBehaviour {
 			gameManager = new GameObject("GameManager", typeof(GameManager));
 		}
 		
-		instance = gameManager.GetComponent<GameManager>() as GameManager;
+		instance = gameManager.GetComponent<GameManager>();
 	}
 
 	public static GameManager Instance {

@@ -241,7 +241,7 @@ public class PanelSelectMatch : MonoBehaviour
 		
 		WWWForm form = new WWWForm ();
 		form.AddField ("iduser", gameManager.idUser);
-		form.AddField ("name", gameManager.Nick.ToString ());
+		form.AddField ("name", gameManager.Nick);
 		
 		WWW hs_post = new WWW ("http://www.game-host.example/services/sexyup_sendpoke.php", form.data);
 

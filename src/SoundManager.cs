@@ -17,7 +17,7 @@ public class SoundManager : MonoBehaviour {
 			soundManager.AddComponent(typeof(AudioListener));
 		}
 		
-		instance = soundManager.GetComponent<SoundManager>() as SoundManager;
+		instance = soundManager.GetComponent<SoundManager>();
 	}
 	
 	public static SoundManager Instance {
