@@ -36,7 +36,7 @@ public class PanelProfile : MonoBehaviour
         ButtonBack.SetActive ( gameManager.IsProfileCreated  );
         Panel.alpha = 0f;
 
-        TweenAlpha tween = TweenAlpha.Begin ( gameObject , 0.5f , 1f );
+        TweenAlpha.Begin ( gameObject , 0.5f , 1f );
 
         inputNick.value = gameManager.Nick;
         toggleMan.startsActive = (gameManager.Gener == 1);

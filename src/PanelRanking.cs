@@ -68,7 +68,6 @@ public class PanelRanking : MonoBehaviour
 
 				
 				int cont = N ["num_users"].AsInt;
-				JSONArray list = N ["users"].AsArray;
 				for (int i = 0; i < cont; i++) {
 					UserRanking newItem;
 					newItem = Instantiate(UserRankingPrefab) as UserRanking;

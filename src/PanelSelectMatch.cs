@@ -131,13 +131,11 @@ public class PanelSelectMatch : MonoBehaviour
 				// And fill the gamemanager with that data.
 				
 				int cont = N ["num_matches_active"].AsInt;
-				JSONArray list = N ["matches_active"].AsArray;
 				for (int i = 0; i < cont; i++) {
 					CreateMatch(N,"matches_active",i);
 				}
 
 				cont = N["num_matches_finished"].AsInt;
-				list = N ["matches_finished"].AsArray;
 				if(cont > 0){
                     GameObject newItem2;
                     newItem2 = Instantiate(MatchCompletedPrefab) as GameObject;
@@ -150,7 +148,6 @@ public class PanelSelectMatch : MonoBehaviour
 				}
 
 				cont = N["num_matches_offline"].AsInt;
-				list = N ["matches_offline"].AsArray;
 				if(cont > 0){
                     GameObject newItem3;
                     newItem3 = Instantiate(MatchOfflinePrefab) as GameObject;
