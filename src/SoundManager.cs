@@ -7,7 +7,7 @@ public class SoundManager : MonoBehaviour {
 	private AudioSource[] sources;
 	private float[] oldVolume, newVolume, transitionStart, transitionTime;
 	private int musicChan = -1;
-	private int musicChoice = (int)(UnityEngine.Random.value * 2147483647.0f);
+	private int musicChoice = (int)(UnityEngine.Random.value * int.MaxValue);
 
 	static SoundManager() {
 		GameObject soundManager = GameObject.Find("SoundManager");
